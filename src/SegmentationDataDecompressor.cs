@@ -1,0 +1,9 @@
+namespace nuitrack
+{
+    class SegmentationDataDecompressor
+    {
+        public SegmentationDataDecompressor()
+        {
+        }
+    }
+}

@@ -1,0 +1,87 @@
+using System;
+
+namespace nuitrack
+{
+    public abstract class UserTracker : Module
+    {
+        public delegate void OnUpdate(UserFrame frame);
+        public delegate void OnNewUser(int userID);
+        public delegate void OnLostUser(int userID);
+
+        public event OnUpdate OnUpdateEvent
+        {
+            add
+            {
+                this.OnUpdateEventImpl += value;
+                if (this.usageCount == 0)
+                {
+                    subscribe();
+                }
+                this.usageCount++;
+            }
+            remove
+            {
+                if (this.usageCount > 0)
+                {
+                    this.OnUpdateEventImpl -= value;
+                    this.usageCount--;
+                    if (this.usageCount == 0)
+                    {
+                        unsubscribe();
+                    }
+                }
+            }
+        }
+
+        private event OnUpdate OnUpdateEventImpl = null;
+        private OnNewUser OnNewUserEventImpl = null;
+        private OnLostUser OnLostUserEventImpl = null;
+
+        protected UserFrame frame = null;
+
+        protected UserTracker()
+        {
+        }
+
+        protected void SignalOnNewUser(int userID)
+        {
+            if (OnNewUserEventImpl != null)
+            {
+                OnNewUserEventImpl(userID);
+            }
+        }
+
+        protected void SignalOnLostUser(int userID)
+        {
+            if (OnLostUserEventImpl != null)
+            {
+                OnLostUserEventImpl(userID);
+            }
+        }
+
+        protected void SignalOnUpdate(UserFrame userFrame)
+        {
+            long currentTimestamp = DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
+            if (lastCall != 0 && currentTimestamp - lastCall > 5000 && usageCount == 0)
+            {
+                unsubscribe();
+            }
+            if (this.OnUpdateEventImpl != null)
+            {
+                this.OnUpdateEventImpl(userFrame);
+            }
+        }
+
+        public static UserTracker Create()
+        {
+            if (Nuitrack.IsNative)
+            {
+                return new NativeUserTracker();
+            }
+            else
+            {
+                return new WirelessUserTracker();
+            }
+        }
+    }
+}

@@ -1,0 +1,137 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+
+namespace nuitrack
+{
+    class WirelessSkeletonTracker : SkeletonTracker
+    {
+        private SkeletonData skeletonBuffer;
+
+        private bool working;
+        private System.Threading.Thread update;
+        private SkeletonDataDecompressor decompressor = new SkeletonDataDecompressor();
+        private double processingTime = 0.0;
+
+        public WirelessSkeletonTracker()
+        {
+            ((WirelessNuitrack)Nuitrack.impl).onUpdate += nuitrackUpdate;
+
+            working = true;
+            update = new System.Threading.Thread(updateThread);
+            update.Start();
+        }
+
+        ~WirelessSkeletonTracker()
+        {
+            working = false;
+
+            update.Interrupt();
+            update.Join();
+        }
+
+        public void updateThread()
+        {
+            while(working)
+            {
+                //Process start updater
+                IPAddress ipAdress = IPAddress.Parse("192.168.1.1");
+                try
+                {
+                    IPEndPoint RemoteEndPoint = new IPEndPoint(ipAdress, 8050);
+                    SocketWrapper updater = new SocketWrapper();
+                    while(!updater.ConnectTo(RemoteEndPoint))
+                    { }
+                    updater.Send((byte)6);
+                    updater.Close();
+                }
+                catch (SocketException se)
+                {
+                    Console.WriteLine(se.Message);
+                    System.Threading.Thread.Sleep(1000);
+                }
+                catch
+                {
+                    Console.WriteLine("No updater connect");
+                    System.Threading.Thread.Sleep(1000);
+                }
+
+                //Process stream
+                try
+                {
+                    IPEndPoint RemoteEndPoint = new IPEndPoint(ipAdress, 8049);
+                    SocketWrapper client = new SocketWrapper();
+                    while(!client.ConnectTo(RemoteEndPoint))
+                    { }
+
+                    int ignore;
+                    byte modalityId = 4;
+                    client.Receive(out ignore);
+                    client.Send((byte)0);
+                    client.Send(160);
+                    client.Send(120);
+                    client.Send((byte)1);
+                    client.Send((byte)0);
+                    client.Send((byte)0);
+                    client.Send((byte)1);
+                    client.Send((byte)1);
+                    while (working)
+                    {
+                        client.Send(modalityId);
+                        int frameDataSize;
+                        client.Receive(out frameDataSize);
+                        byte id;
+                        client.Receive(out id);
+                        byte[] currentData;
+                        client.Receive(out currentData, ref frameDataSize);
+
+                        if (id == 2)
+                        {
+                            SkeletonData currentFrame = new SkeletonData();
+                            UInt64 timeStamp = 0;
+                            decompressor.Decompress(ref currentData, out currentFrame, out timeStamp);
+                            skeletonBuffer = currentFrame;
+                            perfInfo = perf.Tick();
+                        }
+                        System.Threading.Thread.Sleep(1);
+                    }
+                }
+                catch (SocketException se)
+                {
+                    Console.WriteLine(se.Message);
+                    System.Threading.Thread.Sleep(1000);
+                }
+                catch (System.Threading.ThreadInterruptedException tie)
+                {
+                    Console.WriteLine(tie.Message);
+                    break;
+                }
+                catch
+                {
+                    Console.WriteLine("No connect");
+                    System.Threading.Thread.Sleep(1000);
+                }
+            }
+        }
+
+        public void nuitrackUpdate(UInt64 timestamp)
+        {
+            if (skeletonBuffer != null)
+            {
+                skeletonData = skeletonBuffer;
+                skeletonBuffer = null;
+
+                SignalOnUpdate(skeletonData);
+            }
+        }
+
+        protected override void subscribeImpl()
+        {
+        }
+
+        protected override void unsubscribeImpl()
+        {
+        }
+    }
+}
