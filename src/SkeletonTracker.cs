@@ -85,22 +85,45 @@ namespace nuitrack
             add
             {
                 this.OnSkeletonUpdateEventImpl += value;
-                if (this.usageCount == 0)
-                {
-                    subscribe();
-                }
-                this.usageCount++;
+                addUsage();
             }
             remove
             {
-                if (this.usageCount > 0)
+                if (removeUsage())
                 {
                     this.OnSkeletonUpdateEventImpl -= value;
-                    this.usageCount--;
-                    if (this.usageCount == 0)
-                    {
-                        unsubscribe();
-                    }
+                }
+            }
+        }
+
+        public event OnNewUser OnNewUserEvent
+        {
+            add
+            {
+                this.OnNewUserEventImpl += value;
+                addUsage();
+            }
+            remove
+            {
+                if (removeUsage())
+                {
+                    this.OnNewUserEventImpl -= value;
+                }
+            }
+        }
+
+        public event OnLostUser OnLostUserEvent
+        {
+            add
+            {
+                this.OnLostUserEventImpl += value;
+                addUsage();
+            }
+            remove
+            {
+                if (removeUsage())
+                {
+                    this.OnLostUserEventImpl -= value;
                 }
             }
         }
@@ -113,6 +136,13 @@ namespace nuitrack
 
         protected SkeletonTracker()
         {
+        }
+
+        public SkeletonData GetSkeletonData()
+        {
+            this.lastCall = DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
+            subscribe();
+            return this.skeletonData;
         }
 
         protected void SignalOnNewUser(int userID)

@@ -52,7 +52,12 @@ namespace nuitrack
                 {
                     Array.Resize(ref vals, (int)Math.Min((long)size, (long)vals.Length * 2));
                 }
-                cnt += client.Receive(vals, cnt, vals.Length - cnt, SocketFlags.None);
+                int received = client.Receive(vals, cnt, vals.Length - cnt, SocketFlags.None);
+                if (received == 0)
+                {
+                    throw new SocketException((int)SocketError.ConnectionReset);
+                }
+                cnt += received;
             }
         }
 

@@ -13,22 +13,45 @@ namespace nuitrack
             add
             {
                 this.OnUpdateEventImpl += value;
-                if (this.usageCount == 0)
-                {
-                    subscribe();
-                }
-                this.usageCount++;
+                addUsage();
             }
             remove
             {
-                if (this.usageCount > 0)
+                if (removeUsage())
                 {
                     this.OnUpdateEventImpl -= value;
-                    this.usageCount--;
-                    if (this.usageCount == 0)
-                    {
-                        unsubscribe();
-                    }
+                }
+            }
+        }
+
+        public event OnNewUser OnNewUserEvent
+        {
+            add
+            {
+                this.OnNewUserEventImpl += value;
+                addUsage();
+            }
+            remove
+            {
+                if (removeUsage())
+                {
+                    this.OnNewUserEventImpl -= value;
+                }
+            }
+        }
+
+        public event OnLostUser OnLostUserEvent
+        {
+            add
+            {
+                this.OnLostUserEventImpl += value;
+                addUsage();
+            }
+            remove
+            {
+                if (removeUsage())
+                {
+                    this.OnLostUserEventImpl -= value;
                 }
             }
         }
@@ -41,6 +64,13 @@ namespace nuitrack
 
         protected UserTracker()
         {
+        }
+
+        public UserFrame GetUserFrame()
+        {
+            this.lastCall = DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
+            subscribe();
+            return this.frame;
         }
 
         protected void SignalOnNewUser(int userID)

@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Net.Sockets;
 using nuitrack.issues;
 
@@ -9,12 +10,20 @@ namespace nuitrack
         public delegate void OnUpdate(UInt64 timestamp);
         public event OnUpdate onUpdate;
 
+        private IPAddress address = null;
+
+        public IPAddress Address
+        {
+            get { return this.address; }
+        }
+
         public WirelessNuitrack()
         {
         }
 
         public override void Init(string config)
         {
+            this.address = IPAddress.Parse(string.IsNullOrEmpty(config) ? "192.168.1.1" : config);
         }
 
         public void unused(UInt64 timestamp)

@@ -13,13 +13,16 @@ namespace nuitrack
         private System.Threading.Thread update;
         private SkeletonDataDecompressor decompressor = new SkeletonDataDecompressor();
         private double processingTime = 0.0;
+        private IPAddress address;
 
         public WirelessSkeletonTracker()
         {
             ((WirelessNuitrack)Nuitrack.impl).onUpdate += nuitrackUpdate;
+            this.address = ((WirelessNuitrack)Nuitrack.impl).Address;
 
             working = true;
             update = new System.Threading.Thread(updateThread);
+            update.IsBackground = true;
             update.Start();
         }
 
@@ -36,7 +39,7 @@ namespace nuitrack
             while(working)
             {
                 //Process start updater
-                IPAddress ipAdress = IPAddress.Parse("192.168.1.1");
+                IPAddress ipAdress = this.address;
                 try
                 {
                     IPEndPoint RemoteEndPoint = new IPEndPoint(ipAdress, 8050);

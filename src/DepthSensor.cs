@@ -1,0 +1,15 @@
+namespace nuitrack
+{
+    public abstract class DepthSensor : Module
+    {
+        protected OutputMode mode;
+    }
+
+    public class DepthFrame
+    {
+    }
+
+    class DepthDataDecompressor
+    {
+    }
+}

@@ -1,0 +1,14 @@
+namespace nuitrack
+{
+    public abstract class HandTracker : Module
+    {
+    }
+
+    public class HandTrackerData
+    {
+    }
+
+    class HandDataDecompressor
+    {
+    }
+}

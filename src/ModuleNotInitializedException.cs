@@ -1,0 +1,9 @@
+namespace nuitrack
+{
+    public class ModuleNotInitializedException : System.Exception
+    {
+        public ModuleNotInitializedException() : base()
+        {
+        }
+    }
+}
