@@ -100,7 +100,7 @@ static void freeRecording(void)
 
 int nuitrack_InitializeFromConfig(const char *config)
 {
-    FILE *file = fopen(config, "r");
+    FILE *file = config ? fopen(config, "r") : NULL;
     if (!file)
         return CONFIG_NOT_FOUND_EXCEPTION;
     pthread_mutex_lock(&lock);
