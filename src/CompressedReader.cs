@@ -15,9 +15,9 @@ namespace nuitrack
         {
         }
 
-        public byte ReadPackedByte()
+        public ushort ReadPackedByte()
         {
-            byte b = ReadByte();
+            ushort b = ReadByte();
             if (b == 0xFF)
             {
                 b += ReadByte();

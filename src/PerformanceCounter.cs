@@ -6,6 +6,7 @@ namespace nuitrack
     class PerformanceCounter
     {
         private int currentIndex = 0;
+        private int filled = 0;
         private double[] timings = null;
         private DateTime? previousTick = null;
 
@@ -29,6 +30,7 @@ namespace nuitrack
                 double timeString = (now - previousTick.Value).TotalMilliseconds;
 
                 this.timings[currentIndex] = timeString;
+                this.filled = Math.Min(this.filled + 1, this.timings.Length);
                 currentIndex++;
                 if (currentIndex == this.timings.Length)
                 {
@@ -44,7 +46,7 @@ namespace nuitrack
                 }
 
                 ret.lastTimespan = timeString;
-                ret.averageTimespan = average / this.timings.Length;
+                ret.averageTimespan = average / this.filled;
                 ret.maximumTimespan = max;
             }
 

@@ -38,8 +38,8 @@ namespace nuitrack
                 }
 
                 this.userGesturesStates[i] = new UserGesturesState(us, gestureStates);
-                this.timestamp = NativeImporter.nuitrack_GetUsersGesturesStateTimestamp(ptr);
             }
+            this.timestamp = NativeImporter.nuitrack_GetUsersGesturesStateTimestamp(ptr);
         }
 
         ~UserGesturesStateData()

@@ -9,6 +9,8 @@ namespace nuitrack
     {
         public delegate void OnUpdate(UInt64 timestamp);
         public event OnUpdate onUpdate;
+        public delegate void OnRelease();
+        public event OnRelease onRelease;
 
         private IPAddress address = null;
 
@@ -45,6 +47,10 @@ namespace nuitrack
 
         public override void Release()
         {
+            if (onRelease != null)
+            {
+                onRelease();
+            }
         }
     }
 }

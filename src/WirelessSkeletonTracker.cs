@@ -18,6 +18,7 @@ namespace nuitrack
         public WirelessSkeletonTracker()
         {
             ((WirelessNuitrack)Nuitrack.impl).onUpdate += nuitrackUpdate;
+            ((WirelessNuitrack)Nuitrack.impl).onRelease += nuitrackRelease;
             this.address = ((WirelessNuitrack)Nuitrack.impl).Address;
 
             working = true;
@@ -40,10 +41,11 @@ namespace nuitrack
             {
                 //Process start updater
                 IPAddress ipAdress = this.address;
+                SocketWrapper updater = null;
                 try
                 {
                     IPEndPoint RemoteEndPoint = new IPEndPoint(ipAdress, 8050);
-                    SocketWrapper updater = new SocketWrapper();
+                    updater = new SocketWrapper();
                     while(!updater.ConnectTo(RemoteEndPoint))
                     { }
                     updater.Send((byte)6);
@@ -59,12 +61,20 @@ namespace nuitrack
                     Console.WriteLine("No updater connect");
                     System.Threading.Thread.Sleep(1000);
                 }
+                finally
+                {
+                    if (updater != null)
+                    {
+                        updater.Close();
+                    }
+                }
 
                 //Process stream
+                SocketWrapper client = null;
                 try
                 {
                     IPEndPoint RemoteEndPoint = new IPEndPoint(ipAdress, 8049);
-                    SocketWrapper client = new SocketWrapper();
+                    client = new SocketWrapper();
                     while(!client.ConnectTo(RemoteEndPoint))
                     { }
 
@@ -115,6 +125,13 @@ namespace nuitrack
                     Console.WriteLine("No connect");
                     System.Threading.Thread.Sleep(1000);
                 }
+                finally
+                {
+                    if (client != null)
+                    {
+                        client.Close();
+                    }
+                }
             }
         }
 
@@ -122,11 +139,17 @@ namespace nuitrack
         {
             if (skeletonBuffer != null)
             {
-                skeletonData = skeletonBuffer;
-                skeletonBuffer = null;
+                skeletonData = System.Threading.Interlocked.Exchange(ref skeletonBuffer, null);
 
                 SignalOnUpdate(skeletonData);
             }
+        }
+
+        public void nuitrackRelease()
+        {
+            working = false;
+            ((WirelessNuitrack)Nuitrack.impl).onUpdate -= nuitrackUpdate;
+            ((WirelessNuitrack)Nuitrack.impl).onRelease -= nuitrackRelease;
         }
 
         protected override void subscribeImpl()

@@ -57,6 +57,14 @@ namespace nuitrack.Tests
         }
 
         [Fact]
+        public void PackedByteAddsTheByteAfter255()
+        {
+            CompressedReader reader = new CompressedReader(new MemoryStream(new byte[] { 0xFF, 0x05, 0x07 }));
+            Assert.Equal(260, reader.ReadPackedByte());
+            Assert.Equal(7, reader.ReadPackedByte());
+        }
+
+        [Fact]
         public void PerformanceCounterRefusesAnEmptyWindowAndKeepsTheLastTicksOnly()
         {
             Assert.Throws<ArgumentException>(() => new PerformanceCounter(0));

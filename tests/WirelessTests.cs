@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using Xunit;
 
@@ -78,6 +79,32 @@ joint 2 -300 100 3000 0.6 0.4 0.8 0 0 0 1
             frames = 0;
             this.sensor = Recording.StartSensor(this.recording);
             Assert.True(waitUntil(() => frames > 0));
+        }
+
+        [Fact]
+        public void ReleaseStopsADroppedSkeletonTracker()
+        {
+            WeakReference tracker = createAndDrop();
+            Nuitrack.Release();
+
+            Stopwatch watch = Stopwatch.StartNew();
+            while (tracker.IsAlive && watch.Elapsed < TimeSpan.FromSeconds(10))
+            {
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                Thread.Sleep(100);
+            }
+            Assert.False(tracker.IsAlive);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static WeakReference createAndDrop()
+        {
+            SkeletonTracker tracker = SkeletonTracker.Create();
+            int frames = 0;
+            tracker.OnSkeletonUpdateEvent += data => frames++;
+            Assert.True(waitUntil(() => frames > 0));
+            return new WeakReference(tracker);
         }
     }
 }
