@@ -27,9 +27,9 @@ namespace nuitrack
             
             if (this.previousTick != null)
             {
-                double timeString = (now - previousTick.Value).TotalMilliseconds;
+                double timespan = (now - previousTick.Value).TotalMilliseconds;
 
-                this.timings[currentIndex] = timeString;
+                this.timings[currentIndex] = timespan;
                 this.filled = Math.Min(this.filled + 1, this.timings.Length);
                 currentIndex++;
                 if (currentIndex == this.timings.Length)
@@ -45,7 +45,7 @@ namespace nuitrack
                     average += this.timings[i];
                 }
 
-                ret.lastTimespan = timeString;
+                ret.lastTimespan = timespan;
                 ret.averageTimespan = average / this.filled;
                 ret.maximumTimespan = max;
             }
