@@ -45,7 +45,7 @@ namespace nuitrack
                         Joint joint;
                         var packed = reader.ReadPackedJoint();
                         packed.fillJoint(out joint);
-                        joints[(int)packed.jt] = joint;
+                        joints[packed.jt] = joint;
                     }
                     data.Skeletons[i] = new Skeleton(id, joints);
                 }

@@ -21,8 +21,7 @@ namespace nuitrack
 
         protected override ushort GetValue(int row, int col)
         {
-            UInt16 mask = BitConverter.ToUInt16(this.data, (this.cols * row + col) * 2);
-            return mask;
+            return BitConverter.ToUInt16(this.data, (this.cols * row + col) * 2);
         }
     }
 }

@@ -40,11 +40,10 @@ namespace nuitrack
             while(working)
             {
                 //Process start updater
-                IPAddress ipAdress = this.address;
                 SocketWrapper updater = null;
                 try
                 {
-                    IPEndPoint RemoteEndPoint = new IPEndPoint(ipAdress, 8050);
+                    IPEndPoint RemoteEndPoint = new IPEndPoint(this.address, 8050);
                     updater = new SocketWrapper();
                     while(!updater.ConnectTo(RemoteEndPoint))
                     { }
@@ -73,7 +72,7 @@ namespace nuitrack
                 SocketWrapper client = null;
                 try
                 {
-                    IPEndPoint RemoteEndPoint = new IPEndPoint(ipAdress, 8049);
+                    IPEndPoint RemoteEndPoint = new IPEndPoint(this.address, 8049);
                     client = new SocketWrapper();
                     while(!client.ConnectTo(RemoteEndPoint))
                     { }
@@ -101,8 +100,8 @@ namespace nuitrack
 
                         if (id == 2)
                         {
-                            SkeletonData currentFrame = new SkeletonData();
-                            UInt64 timeStamp = 0;
+                            SkeletonData currentFrame;
+                            UInt64 timeStamp;
                             decompressor.Decompress(ref currentData, out currentFrame, out timeStamp);
                             skeletonBuffer = currentFrame;
                             perfInfo = perf.Tick();
