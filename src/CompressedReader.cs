@@ -54,16 +54,16 @@ namespace nuitrack
 
         public ushort ReadPackedUInt16()
         {
-            ushort ushr = ReadByte();
-            if (ushr < 255)
+            ushort value = ReadByte();
+            if (value < 255)
             {
-                return ushr;
+                return value;
             }
 
-            ushr = ReadByte();
-            if (ushr < 255)
+            value = ReadByte();
+            if (value < 255)
             {
-                return System.Convert.ToUInt16(ushr + 255);
+                return System.Convert.ToUInt16(value + 255);
             }
             else
             {
