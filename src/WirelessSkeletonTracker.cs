@@ -48,7 +48,6 @@ namespace nuitrack
                     while(!updater.ConnectTo(RemoteEndPoint))
                     { }
                     updater.Send((byte)6);
-                    updater.Close();
                 }
                 catch (SocketException se)
                 {
